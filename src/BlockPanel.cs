@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class BlockPanel : MonoBehaviour, IBlockPanel
+{
+    private PanelsScreenBlocks panelsScreenBlocks;
+    [SerializeField] private GameObject panel;
+    [SerializeField] private UnityEvent closeEvent;
+
+    public void CloseBlockPanel()
+    {
+        panel.SetActive(false);
+
+        closeEvent.Invoke();
+    }
+
+    public void SetPanelsScreenBlock(PanelsScreenBlocks blocker)
+    {
+        panelsScreenBlocks = blocker;
+    }
+
+    public void ShowBlockPanel()
+    {
+        panel.SetActive(true);
+
+        if (panelsScreenBlocks == null)
+        {
+            panelsScreenBlocks = PanelsScreenBlocks.instance;
+        }
+
+        IBlockPanel panelO = gameObject.GetComponent<BlockPanel>();
+        panelsScreenBlocks.AddPanel(panelO);
+    }
+}

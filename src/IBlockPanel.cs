@@ -1,0 +1,6 @@
+public interface IBlockPanel
+{
+    void CloseBlockPanel();
+    void ShowBlockPanel();
+    void SetPanelsScreenBlock(PanelsScreenBlocks blocker);
+}

@@ -1,0 +1,5 @@
+public interface IDataLoad
+{
+    void Load(GameData gameData);
+    int GetInitPlace();
+}

@@ -1,0 +1,4 @@
+public interface ItemPlayerState
+{
+    PlayerState getPlayerState();
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PlayerDataLoader : MonoBehaviour, IDataLoad
+{
+    [SerializeField] private GameObject player;
+    [SerializeField] private GameObject playerCamera;
+
+    public int GetInitPlace()
+    {
+        return 0;
+    }
+
+    public void Load(GameData gameData)
+    {
+        player.transform.position = new Vector2(gameData.playerData.position[0], gameData.playerData.position[1]);
+        playerCamera.transform.position = new Vector3(gameData.playerData.position[0],
+            gameData.playerData.position[1], playerCamera.transform.position.z);
+    }
+}

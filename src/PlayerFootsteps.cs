@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerFootsteps : MonoBehaviour
+{
+    [SerializeField] private AudioSource AU;
+}

@@ -1,0 +1,8 @@
+public enum PlayerStateType
+{
+    Walk,
+    Wash,
+    CashboxWork,
+    Carry,
+    Wait
+}
