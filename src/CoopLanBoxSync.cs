@@ -270,7 +270,7 @@ public class CoopLanBoxSync : MonoBehaviour
 
         for (int i = 0; i < inv.database.items.Count; i++)
         {
-            InventoryItemSO item = inv.database.items[i];
+            ItemSO item = inv.database.items[i];
             ItemBoxSO boxItem = item as ItemBoxSO;
             if (boxItem == null || boxItem.Prefab == null)
                 continue;

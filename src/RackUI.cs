@@ -161,7 +161,7 @@ public class RackUI : InterractObject
             UpdateUIInfo(context.RackInfo );
         }
 
-        if (context.PlayerJobStates.CurrentState.StateType == PlayerStateType.Normal)
+        if (context.PlayerJobStates.CurrentState.StateType == PlayerStateType.Walk)
         {
             return true;
         }
