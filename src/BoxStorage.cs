@@ -79,6 +79,7 @@ public class BoxStorage : EventInterractObject, IDataLoad
                 ItemBox box = Inventory.instance.SelectedItem as ItemBox;
                 AddProductsInStorage(box);
                 Inventory.instance.DeleteItem(0);
+                playerJob.SetNormalState();
             }
             else
             {

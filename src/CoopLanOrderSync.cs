@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CoopLanOrderSync : MonoBehaviour
+{
+    [SerializeField] private OrderManager orderManager;
+    [SerializeField] private float sendIntervalSeconds = 0.5f;
+
+    private bool isHost;
+    private float sendTimer;
+    private bool forceSendSnapshot;
+    private string pendingSnapshotJson;
+
+    public void Initialize(bool startAsHost)
+    {
+        isHost = startAsHost;
+        if (orderManager == null)
+        {
+            orderManager = FindObjectOfType<OrderManager>();
+        }
+
+        forceSendSnapshot = true;
+    }
+
+    public void BuildOutgoingMessages(List<string> messages)
+    {
+        if (!isHost || orderManager == null)
+        {
+            return;
+        }
+
+        sendTimer += Time.fixedDeltaTime;
+        if (!forceSendSnapshot && sendTimer < sendIntervalSeconds)
+        {
+            return;
+        }
+
+        sendTimer = 0f;
+        forceSendSnapshot = false;
+
+        List<Order> orders = orderManager.GetOrder();
+        OrderData[] ordersData = new OrderData[orders.Count];
+        for (int i = 0; i < orders.Count; i++)
+        {
+            ordersData[i] = new OrderData(orders[i]);
+        }
+
+        OrderSnapshotPacket packet = new OrderSnapshotPacket
+        {
+            orders = ordersData,
+            secondsToDelivery = orderManager.GetSecondsToDelivery()
+        };
+
+        messages.Add("OS|" + JsonUtility.ToJson(packet));
+    }
+
+    public void HandleIncomingLine(string line)
+    {
+        if (!line.StartsWith("OS|") || isHost)
+        {
+            return;
+        }
+
+        pendingSnapshotJson = line.Substring("OS|".Length);
+    }
+
+    private void Update()
+    {
+        if (isHost || orderManager == null || string.IsNullOrEmpty(pendingSnapshotJson))
+        {
+            return;
+        }
+
+        string snapshotJson = pendingSnapshotJson;
+        pendingSnapshotJson = null;
+        OrderSnapshotPacket packet = JsonUtility.FromJson<OrderSnapshotPacket>(snapshotJson);
+        if (packet == null || packet.orders == null)
+        {
+            return;
+        }
+
+        orderManager.ApplyNetworkOrders(packet.orders, packet.secondsToDelivery);
+    }
+}

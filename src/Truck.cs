@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Truck : MonoBehaviour
+{
+    [SerializeField] private BoxInfo[] boxes;
+
+    public BoxInfo[] GetBoxes()
+    {
+        return boxes;
+    }
+}
