@@ -37,11 +37,19 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
 
+        // A persistent void call (set by the scene) takes no argument.
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> listener in listeners.Cast<UnityAction<T0>>().ToList())
+            foreach (Delegate listener in listeners.ToList())
             {
-                listener(arg0);
+                if (listener is UnityAction<T0> call)
+                {
+                    call(arg0);
+                }
+                else
+                {
+                    ((UnityAction)listener)();
+                }
             }
         }
     }
