@@ -172,7 +172,7 @@ public static class Program
     }
 
     // NAME, or NAME#N for the N-th active object of that name.
-    private static GameObject Find(string name)
+    public static GameObject Find(string name)
     {
         string[] parts = name.Split('#');
         int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;

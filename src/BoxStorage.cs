@@ -92,6 +92,7 @@ public class BoxStorage : EventInterractObject, IDataLoad
 
     public void Load(GameData gameData)
     {
+        products.Clear();
         ProductAmount[] newArr = new ProductAmount[gameData.marketData.boxStorageData.savedProducts.Length];
         for(int i = 0; i < newArr.Length; i++)
         {

@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RackTests : SceneTest
+{
+    [Fact]
+    public void BuyingARackPaysItsPriceAndOpensWhatItsScoreUnlocks()
+    {
+        StartMarket();
+        Assert.False(Shown("MeatRack"));
+        Assert.Null(Get<SpriteRenderer>("Plant").sprite);
+
+        BuyRack("VegetablesRack");
+        RackUpgrade rack = Get<RackUpgrade>("VegetablesRack");
+        Assert.True(rack.RackBuyed);
+        Assert.Equal(1, rack.RackLevel);
+        Assert.Equal(900f, Money.Money);
+        Assert.Equal(300, Object.FindObjectOfType<Market>().MarketScore);
+        Assert.Equal("plant", Get<SpriteRenderer>("Plant").sprite.name);
+        Assert.True(Shown("MeatRack"));
+        Assert.False(Shown("BuyRackPanel"));
+    }
+
+    [Fact]
+    public void UpgradingPaysPriceTimesMultiplierTimesLevel()
+    {
+        StartMarket();
+        BuyRack("VegetablesRack");
+        Interract();
+        Assert.Equal("rackLVLKey 1 2", Text("UpgradeRackLevel"));
+        Assert.Equal("costKey 150", Text("UpgradeCost"));
+        Click("UpgradeRackButton");
+        Assert.Equal(2, Get<RackUpgrade>("VegetablesRack").RackLevel);
+        Assert.Equal(750f, Money.Money);
+    }
+
+    [Fact]
+    public void RacksRefuseWithoutMoneyAndPastTheMaximumLevel()
+    {
+        StartMarket();
+        Money.RemoveMoney(950);
+        BuyRack("MilkRack");
+        Assert.False(Get<RackUpgrade>("MilkRack").RackBuyed);
+        Assert.Equal(50f, Money.Money);
+
+        Money.AddMoney(550);
+        BuyRack("VegetablesRack");
+        Interract();
+        Click("UpgradeRackButton");
+        Interract();
+        Click("UpgradeRackButton");
+        Assert.Equal(3, Get<RackUpgrade>("VegetablesRack").RackLevel);
+        Assert.Equal(50f, Money.Money);
+        Interract();
+        Assert.Equal("maxLevelKey", Text("UpgradeCost"));
+        Money.AddMoney(1000);
+        Click("UpgradeRackButton");
+        Assert.Equal(3, Get<RackUpgrade>("VegetablesRack").RackLevel);
+        Assert.Equal(1050f, Money.Money);
+    }
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class ScreenTests : SceneTest
+{
+    [Fact]
+    public void MenuBuyersWalkTheirPathAndAreGoneAtItsEnd()
+    {
+        MarketScene.BuildMenu();
+        Host.StartScene();
+        MenuBuyer walker = Object.FindObjectOfType<MenuBuyer>();
+        Vector3 start = walker.transform.position;
+        Wait(2);
+        Assert.True(walker.transform.position.x > start.x);
+        WaitUntil(() => walker == null, 15);
+    }
+
+    [Fact]
+    public void ErrorConsoleShowsErrorsWithStackAndWarningsUpToItsLimit()
+    {
+        StartMarket();
+        Assert.False(Shown("ErrorConsolePanel"));
+        Host.Press("BackQuote");
+        Assert.True(Shown("ErrorConsolePanel"));
+        Assert.Contains("Error: Not Found a save file", Text("ErrorConsoleText"));
+
+        Debug.LogError("shelf fell");
+        Debug.LogWarning("floor wet");
+        Debug.Log("door opened");
+        Wait(0.1f);
+        string console = Text("ErrorConsoleText");
+        Assert.Contains("Error: shelf fell\n   at ", console);
+        Assert.Contains("Warning: floor wet", console);
+        Assert.DoesNotContain("door opened", console);
+
+        for (int i = 0; i < 60; i++)
+        {
+            Debug.LogError("e" + i);
+        }
+        Wait(0.1f);
+        console = Text("ErrorConsoleText");
+        Assert.Equal(50, console.Split("] Error: ").Length - 1);
+        Assert.Contains("Error: e59\n", console);
+        Assert.DoesNotContain("Error: e9\n", console);
+
+        Get<RuntimeErrorConsoleUI>("ErrorConsole").Clear();
+        Assert.Equal("", Text("ErrorConsoleText"));
+        Host.Press("BackQuote");
+        Assert.False(Shown("ErrorConsolePanel"));
+    }
+
+    [Fact]
+    public void CameraFollowsItsFocusAndATimedFocusReturnsToThePlayer()
+    {
+        StartMarket();
+        CameraTransform camera = Get<CameraTransform>("Main Camera");
+        Player.transform.position = new Vector3(3, 1, 0);
+        Wait(0.1f);
+        Assert.Equal(new Vector3(3, 1, -10), camera.transform.position);
+
+        camera.SetFocusObject(Find("Storage").transform);
+        camera.SetFocusObjectTimer(2);
+        Wait(0.5f);
+        Assert.Equal(new Vector3(-8, -4, -10), camera.transform.position);
+        Wait(2);
+        Assert.Equal(new Vector3(3, 1, -10), camera.transform.position);
+    }
+
+    [Fact]
+    public void EscapeClosesTheLastShownPanelAndRunsItsCloseEvent()
+    {
+        StartMarket();
+        Go("Storage");
+        Interract();
+        Click("BoxCellButton");
+        Assert.True(Shown("TakePanel"));
+        Host.Press("Escape");
+        Assert.False(Shown("TakePanel"));
+        Assert.True(Shown("StoragePanel"));
+        Assert.Equal(PlayerStateType.Wait, Job.CurrentState.StateType);
+        Host.Press("Escape");
+        Assert.False(Shown("StoragePanel"));
+        Assert.Equal(PlayerStateType.Walk, Job.CurrentState.StateType);
+    }
+}
