@@ -20,7 +20,7 @@ namespace UnityEngine
         public int sortingLayerID;
 
         // A placeholder sprite is one unit square.
-        public Bounds bounds => new Bounds(transform.position, sprite == null ? Vector3.zero : new Vector3(1f, 1f, 0f));
+        public Bounds bounds => new Bounds(sprite == null ? Vector3.zero : new Vector3(1f, 1f, 0f));
     }
 
     public class Animator : Behaviour
@@ -39,16 +39,18 @@ namespace UnityEngine
     {
         public AudioClip clip;
 
-        public bool isPlaying { get; private set; }
-
-        // No sound device: a one-shot leaves nothing to keep.
+        // There is no sound device: nothing is heard.
         public void PlayOneShot(AudioClip oneShot)
         {
         }
 
-        public void Play() => isPlaying = true;
+        public void Play()
+        {
+        }
 
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+        }
     }
 
     public class ParticleSystem : Component

@@ -28,9 +28,9 @@ namespace UnityEngine.Localization
 
         public event ChangeHandler StringChanged;
 
-        public TableReference TableReference { get => table; set => table = value.name; }
+        public TableReference TableReference { set => table = value.name; }
 
-        public TableEntryReference TableEntryReference { get => entry; set => entry = value.key; }
+        public TableEntryReference TableEntryReference { set => entry = value.key; }
 
         public IList<object> Arguments { get; set; }
 

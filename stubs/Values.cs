@@ -50,8 +50,6 @@ namespace UnityEngine
             }
             return current + toTarget * (maxDistanceDelta / distance);
         }
-
-        public override string ToString() => FormattableString.Invariant($"({x:0.00}, {y:0.00})");
     }
 
     [Serializable]
@@ -124,20 +122,14 @@ namespace UnityEngine
     public struct Rect
     {
         public float x;
-        public float y;
-        public float width;
-        public float height;
     }
 
     public struct Bounds
     {
-        public Bounds(Vector3 center, Vector3 size)
+        public Bounds(Vector3 size)
         {
-            this.center = center;
             this.size = size;
         }
-
-        public Vector3 center { get; }
 
         public Vector3 size { get; }
     }
