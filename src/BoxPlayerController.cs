@@ -80,6 +80,11 @@ public class BoxPlayerController : MonoBehaviour, IDataLoad
 
     public void Load(GameData gameData)
     {
+        PlayerBoxData box = gameData.playerData.playerBoxData;
+        if (box.playerBoxProductType != ProductType.None)
+        {
+            SetBox(new BoxInfo(box.playerBoxProductType, box.playerBoxCountProducts));
+        }
     }
 
     public int GetInitPlace()

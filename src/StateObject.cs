@@ -28,7 +28,7 @@ public class StateObject : MonoBehaviour, ISaveStateObject
     {
         if (Singleton<Save>.Instance.GetGameData() == null) return;
         if (Singleton<Save>.Instance.GetGameData().objectsData == null) return;
-        if (!Singleton<Save>.Instance.GetGameData().objectsData.GetStateByID.ContainsKey(id)) return;
+        if (!Singleton<Save>.Instance.GetGameData().objectsData.GetStateByID.ContainsKey(ID == -1 ? id : ID)) return;
 
         try
         {

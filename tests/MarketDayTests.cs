@@ -103,8 +103,18 @@ public class MarketDayTests : SceneTest
         BuyRack("VegetablesRack");
         TakeBox("Vegetables", 5);
         Supply("VegetablesRack");
+        TakeBox("Vegetables", 2);
+        Host.Press("Drop");
         TakeBox("Milk", 3);
         Host.Press("Drop");
+        Go("BoxDropped(Clone)");
+        Interract();
+        Go("Storage");
+        Interract();
+        BoxPlayerController carrier = Player.GetComponent<BoxPlayerController>();
+        carrier.SpawnSavedBox(new[] { 2f, 2f }, ProductType.Meat, 4);
+        Go("Box(Clone)");
+        Interract();
         TaxManager taxes = Object.FindObjectOfType<TaxManager>();
         for (int day = 0; day < 3; day++)
         {
@@ -138,6 +148,8 @@ public class MarketDayTests : SceneTest
         BoxDropped box = Object.FindObjectOfType<BoxDropped>();
         Assert.Equal(ProductType.Milk, box.ProductType);
         Assert.Equal(3, box.Amount);
+        Assert.Equal(4, Player.GetComponent<BoxPlayerController>().SelectedBox.ProductsInBox);
+        Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
     }
 
     [Fact]
