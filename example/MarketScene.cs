@@ -168,7 +168,6 @@ public static class MarketScene
         Transform decorations = Obj("Decorations", null).transform;
         Obj("Plant", decorations, 6, 4, typeof(SpriteRenderer)).AddComponent<MarketDecoration>().Set("neededScoreToOpen", 300).Set("decorationSprite", Sprite("plant"));
 
-        GameObject mentalPrefabChild = null;
         Transform paths = Obj("BuyerPaths", null).transform;
         paths.gameObject.tag = "BuyerPathsParent";
         WalkPath[] path = new WalkPath[6];
@@ -190,9 +189,9 @@ public static class MarketScene
         Rack meat = Rack(rackParent, "MeatRack", ProductType.Meat, 4, 3, 300, supply, products, On(path[4].UnlockPath));
         SetPaths(path, vegetables, milk, meat);
 
-        GameObject buyer1 = BuyerPrefab("Buyer", typeof(BuyerWalk), out mentalPrefabChild);
-        GameObject buyer2 = BuyerPrefab("Buyer2", typeof(BuyerWalk), out _);
-        GameObject tutorialBuyer = BuyerPrefab("TutorialBuyer", typeof(TutorialBuyer), out _);
+        GameObject buyer1 = BuyerPrefab("Buyer", typeof(BuyerWalk));
+        GameObject buyer2 = BuyerPrefab("Buyer2", typeof(BuyerWalk));
+        GameObject tutorialBuyer = BuyerPrefab("TutorialBuyer", typeof(TutorialBuyer));
         tutorialBuyer.tag = "TutorialBuyer";
         BuyerSpawner spawner = Obj("BuyerSpawner", null).AddComponent<BuyerSpawner>()
             .Set("buyerSpawnPoint", Obj("BuyerSpawnPoint", null, -2, -7).transform).Set("timeToSpawn", 10).Set("timeMultiplyer", 1f)
@@ -336,11 +335,11 @@ public static class MarketScene
         return prefab;
     }
 
-    private static GameObject BuyerPrefab(string name, Type walk, out GameObject mental)
+    private static GameObject BuyerPrefab(string name, Type walk)
     {
         GameObject prefab = Host.Prefab(Obj(name, null, 0, 0, typeof(SpriteRenderer), typeof(Animator), typeof(AudioSource)));
         prefab.GetComponent<SpriteRenderer>().sprite = Sprite(name.ToLower());
-        mental = Obj("Mental", prefab.transform, 0, 1, typeof(SpriteRenderer));
+        GameObject mental = Obj("Mental", prefab.transform, 0, 1, typeof(SpriteRenderer));
         mental.SetActive(false);
         prefab.AddComponent<buyer>().Set("MentaiSprites", new[] { Sprite("calm"), Sprite("annoyed"), Sprite("angry") }).Set("AU", prefab.GetComponent<AudioSource>());
         prefab.AddComponent(walk).Set("speed", 0.1f);
