@@ -237,9 +237,6 @@ public static class MarketScene
         OnClick(payElectricity, () => taxManager.PayTax((int)TaxType.electricity));
         OnClick(payRent, () => taxManager.PayTax((int)TaxType.rent));
 
-        OrderManager orderManager = Obj("OrderManager", null).AddComponent<OrderManager>();
-        Truck truck = Obj("Truck", null).AddComponent<Truck>();
-        Obj("OrderProductsLocker", null).AddComponent<OrderProductsLocker>();
 
         // The player's scripts, now that what they point at exists.
         PlayerAnimation playerAnimation = player.AddComponent<PlayerAnimation>();
@@ -260,6 +257,20 @@ public static class MarketScene
             .Set("UI", storageUI).Set("boxPlayer", boxPlayer).Set("playerJob", jobStates).Set("CarryState", carry);
         storageUI.Set("productsInfo", catalogue).Set("boxStorage", storage).Set("playerJob", jobStates);
         OnClick(takeButton, takeBlock.CloseBlockPanel, storageBlock.CloseBlockPanel, storage.GiveBoxToPlayer);
+
+        // Orders: a button a product type; the truck brings them after the delivery time and is unloaded into the storage.
+        GameObject truckObject = Obj("Truck", null, -10, -7, typeof(SpriteRenderer), typeof(BoxCollider2D));
+        truckObject.GetComponent<SpriteRenderer>().sprite = Sprite("truck");
+        GameObject truckBoxes = Obj("TruckBoxes", truckObject.transform, 0, 0.5f, typeof(SpriteRenderer));
+        truckBoxes.GetComponent<SpriteRenderer>().sprite = Sprite("truck boxes");
+        truckBoxes.SetActive(false);
+        Truck truck = truckObject.AddComponent<Truck>().Set("boxStorage", storage).Set("truckBoxes", truckBoxes.AddComponent<TruckBoxes>());
+        OrderManager orderManager = Obj("OrderManager", null).AddComponent<OrderManager>().Set("deliveryTime", 60).Set("productsInOrder", 10)
+            .Set("moneyManager", money).Set("productsLocker", Obj("OrderProductsLocker", null).AddComponent<OrderProductsLocker>()).Set("truck", truck);
+        foreach (ProductType type in Types)
+        {
+            OnClick(Button("Order" + type, canvas), () => orderManager.MakeOrder((int)type));
+        }
         slider.onValueChanged.AddListener(value => storageUI.onProductSliderChange());
 
         GameObject mopStorage = Obj("MopStorage", null, -8, 2, typeof(BoxCollider2D));

@@ -4,6 +4,7 @@ using UnityEngine;
 public class CoopLanOrderSync : MonoBehaviour
 {
     [SerializeField] private OrderManager orderManager;
+    [SerializeField] private Truck truck;
     [SerializeField] private float sendIntervalSeconds = 0.5f;
 
     private bool isHost;
@@ -17,6 +18,11 @@ public class CoopLanOrderSync : MonoBehaviour
         if (orderManager == null)
         {
             orderManager = FindObjectOfType<OrderManager>();
+        }
+
+        if (truck == null)
+        {
+            truck = FindObjectOfType<Truck>();
         }
 
         forceSendSnapshot = true;
@@ -48,7 +54,8 @@ public class CoopLanOrderSync : MonoBehaviour
         OrderSnapshotPacket packet = new OrderSnapshotPacket
         {
             orders = ordersData,
-            secondsToDelivery = orderManager.GetSecondsToDelivery()
+            secondsToDelivery = orderManager.GetSecondsToDelivery(),
+            truckBoxes = truck.GetBoxes()
         };
 
         messages.Add("OS|" + JsonUtility.ToJson(packet));
@@ -56,6 +63,23 @@ public class CoopLanOrderSync : MonoBehaviour
 
     public void HandleIncomingLine(string line)
     {
+        if (line.StartsWith("OC|"))
+        {
+            if (!isHost)
+            {
+                return;
+            }
+
+            OrderCommandPacket command = JsonUtility.FromJson<OrderCommandPacket>(line.Substring("OC|".Length));
+            if (command != null)
+            {
+                ExecuteCommand(command);
+                forceSendSnapshot = true;
+            }
+
+            return;
+        }
+
         if (!line.StartsWith("OS|") || isHost)
         {
             return;
@@ -80,5 +104,20 @@ public class CoopLanOrderSync : MonoBehaviour
         }
 
         orderManager.ApplyNetworkOrders(packet.orders, packet.secondsToDelivery);
+        truck.SetBoxes(packet.truckBoxes);
+    }
+
+    private void ExecuteCommand(OrderCommandPacket command)
+    {
+        if (command.action == "order")
+        {
+            orderManager.MakeOrder((int)command.productType);
+            return;
+        }
+
+        if (command.action == "unload")
+        {
+            truck.Interract();
+        }
     }
 }

@@ -187,6 +187,14 @@ public class OrderSnapshotPacket
 {
     public OrderData[] orders;
     public int secondsToDelivery;
+    public BoxInfo[] truckBoxes;
+}
+
+[Serializable]
+public class OrderCommandPacket
+{
+    public string action;
+    public ProductType productType;
 }
 
 namespace MainDataStructures

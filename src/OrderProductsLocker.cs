@@ -12,4 +12,9 @@ public class OrderProductsLocker : MonoBehaviour
             unlockedProducts.Add(type);
         }
     }
+
+    public bool IsUnlocked(ProductType type)
+    {
+        return unlockedProducts.Contains(type);
+    }
 }

@@ -133,12 +133,17 @@ public class CoopTests : SceneTest
         peer.Send("DTC|" + JsonUtility.ToJson(new DayTaxCommandPacket { action = "payTax", taxType = 0 }));
         peer.Send("DC|" + JsonUtility.ToJson(new DirtCommandPacket { spawnIndex = 0 }));
         peer.Send("CC|" + JsonUtility.ToJson(new ConveyorCommandPacket { action = "check", playerId = 1 }));
+        Object.FindObjectOfType<Truck>().SetBoxes(new[] { new BoxInfo(ProductType.Milk, 10) });
+        peer.Send("OC|" + JsonUtility.ToJson(new OrderCommandPacket { action = "order", productType = ProductType.Vegetables }));
+        peer.Send("OC|" + JsonUtility.ToJson(new OrderCommandPacket { action = "unload" }));
         peer.Send("PI|" + JsonUtility.ToJson(new PlayerNetworkPacket { playerId = 1, x = 2, y = 3 }));
         Deliver(() => Shown("RemotePlayer(Clone)"));
 
         Assert.True(Get<RackUpgrade>("VegetablesRack").RackBuyed);
-        Assert.Equal(850f, Money.Money);
+        Assert.Equal(800f, Money.Money);
+        Assert.Single(Object.FindObjectOfType<OrderManager>().GetOrder());
         Assert.Equal(9, Stock(ProductType.Vegetables));
+        Assert.Equal(22, Stock(ProductType.Milk));
         Assert.Equal("0$", Text("ElectricityTax"));
         Assert.Empty(Object.FindObjectsOfType<Dirt>());
         Assert.Equal(1, conveer.BuildNetworkSnapshot().checkedProducts);
@@ -179,6 +184,7 @@ public class CoopTests : SceneTest
         host.Send("BXS|{\"droppedBoxes\":[{\"networkId\":3,\"productType\":1,\"amount\":2,\"x\":-1,\"y\":-1}]}");
         host.Send("DS|{\"dirts\":[{\"spawned\":true,\"spriteIndex\":1},{\"spawned\":false},{\"spawned\":false},{\"spawned\":false}]}");
         host.Send("DTS|{\"taxDay\":1,\"taxes\":[{\"taxName\":\"electricity\",\"taxValue\":50},{\"taxName\":\"rent\",\"taxValue\":0}]}");
+        host.Send("OS|{\"orders\":[{\"orderType\":1,\"orderCount\":10}],\"secondsToDelivery\":30,\"truckBoxes\":[{\"boxProductType\":2,\"productsInBox\":10}]}");
         host.Send("PI|{\"playerId\":0,\"x\":3,\"y\":3}");
         Deliver(() => Shown("RemotePlayer(Clone)"));
 
@@ -198,12 +204,20 @@ public class CoopTests : SceneTest
         Assert.Equal("dirt stain", Get<SpriteRenderer>("Dirt(Clone)").sprite.name);
         Assert.Equal("50$", Text("ElectricityTax"));
         Assert.Equal(new Vector3(3, 3, 0), Find("RemotePlayer(Clone)").transform.position);
+        Assert.Equal(30, Object.FindObjectOfType<OrderManager>().GetSecondsToDelivery());
+        Assert.True(Shown("TruckBoxes"));
 
         BuyRack("MilkRack");
         Click("PayElectricity");
+        Click("OrderVegetables");
+        Go("Truck");
+        Interract();
         Wait(0.1f);
         Assert.Equal("RC|{\"action\":\"buy\",\"rackIndex\":1}", host.Next("RC|"));
         Assert.Equal("DTC|{\"action\":\"payTax\",\"taxType\":0}", host.Next("DTC|"));
+        Assert.Equal("OC|{\"action\":\"order\",\"productType\":1}", host.Next("OC|"));
+        Assert.Equal("OC|{\"action\":\"unload\",\"productType\":0}", host.Next("OC|"));
+        Assert.Equal(7, Stock(ProductType.Milk));
         Assert.False(Get<RackUpgrade>("MilkRack").RackBuyed);
         Assert.Equal(555f, Money.Money);
         Assert.Equal("50$", Text("ElectricityTax"));
