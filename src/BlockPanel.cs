@@ -10,6 +10,10 @@ public class BlockPanel : MonoBehaviour, IBlockPanel
     public void CloseBlockPanel()
     {
         panel.SetActive(false);
+        if (panelsScreenBlocks != null)
+        {
+            panelsScreenBlocks.RemovePanel(this);
+        }
 
         closeEvent.Invoke();
     }

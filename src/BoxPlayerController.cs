@@ -83,7 +83,9 @@ public class BoxPlayerController : MonoBehaviour, IDataLoad
         PlayerBoxData box = gameData.playerData.playerBoxData;
         if (box.playerBoxProductType != ProductType.None)
         {
-            SetBox(new BoxInfo(box.playerBoxProductType, box.playerBoxCountProducts));
+            ItemBoxSO itemSO = productInfo.Products[(int)box.playerBoxProductType].itemSO;
+            Inventory.instance.AddItem(new ItemBox(itemSO, box.playerBoxCountProducts, PlayerCharacteristics.instance.MaxBoxPortability, box.playerBoxProductType));
+            playerJob.SetState(CarryState);
         }
     }
 

@@ -129,6 +129,7 @@ public class BoxStorageUI : MonoBehaviour
     {
         for (int i = 0; i < cellsParent.childCount; i++)
         {
+            cellsParent.GetChild(i).gameObject.SetActive(false);
             Destroy(cellsParent.GetChild(i).gameObject);
         }
     }

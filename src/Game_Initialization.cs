@@ -7,8 +7,6 @@ public class Game_Initialization : MonoBehaviour
 
     [SerializeField] private UnityEvent onGameInitializate;
 
-    private bool isGameStarted;
-
     private void Awake()
     {
         if (instance == null)
@@ -19,12 +17,6 @@ public class Game_Initialization : MonoBehaviour
 
     public void GameInitializate()
     {
-        if (isGameStarted)
-        {
-            return;
-        }
-
-        isGameStarted = true;
         onGameInitializate.Invoke();
     }
 }

@@ -31,4 +31,9 @@ public class PanelsScreenBlocks : MonoBehaviour
         openPanels.Remove(panel);
         openPanels.Add(panel);
     }
+
+    public void RemovePanel(IBlockPanel panel)
+    {
+        openPanels.Remove(panel);
+    }
 }

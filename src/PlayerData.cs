@@ -36,7 +36,7 @@ public class PlayerData
         position[0] = PlayerObject.transform.position.x;
         position[1] = PlayerObject.transform.position.y;
         playerJobData = new PlayerJobData(PlayerObject.GetComponent<PlayerJobStates>());
-        playerBoxData = new PlayerBoxData(PlayerObject.GetComponent<BoxPlayerController>());
+        playerBoxData = new PlayerBoxData(PlayerObject.GetComponent<Inventory>());
     }
 }
 [Serializable]
@@ -45,10 +45,14 @@ public class PlayerBoxData
     public ProductType playerBoxProductType;
     public int playerBoxCountProducts;
 
-    public PlayerBoxData(BoxPlayerController playerBox)
+    public PlayerBoxData(Inventory inventory)
     {
-        playerBoxProductType = playerBox.SelectedBox.BoxProductType;
-        playerBoxCountProducts = playerBox.SelectedBox.ProductsInBox;
+        ItemBox carriedBox = inventory.SelectedItem as ItemBox;
+        if (carriedBox != null)
+        {
+            playerBoxProductType = carriedBox.Type;
+            playerBoxCountProducts = carriedBox.Amount;
+        }
     }
 }
 

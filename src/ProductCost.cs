@@ -10,6 +10,7 @@ public class ProductCost
     public ProductCost(Product product, int level)
     {
         productCost = product.ProductCost;
+        RackLevel = level;
 
         productCost *= 0.75f + level * 0.25f;
     }

@@ -18,7 +18,7 @@ public class ProductMover : MonoBehaviour
 
     public void CheckCode()
     {
-        if (!conveer.CanPlayerUseCashier(CoopLanRuntime.LocalPlayerId))
+        if (!conveer.IsCodeChecking || !conveer.CanPlayerUseCashier(CoopLanRuntime.LocalPlayerId))
         {
             return;
         }

@@ -96,7 +96,7 @@ public class TutorialManager : MonoBehaviour, IDataLoad
     {
         if(!data.isTutorialActive)
         {
-            isTutorialActive = false;
+            FinishTutorial();
             return;
         }
         

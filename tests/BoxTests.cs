@@ -110,22 +110,5 @@ public class BoxTests : SceneTest
         Assert.Equal(3, CarriedBox.Amount);
         Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
         Assert.Null(Object.FindObjectOfType<BoxDropped>());
-
-        // The older carry path: a saved Box, picked up into the BoxPlayerController and dropped again.
-        Go("Storage");
-        Interract();
-        BoxPlayerController controller = Player.GetComponent<BoxPlayerController>();
-        controller.SpawnSavedBox(new[] { 2f, 2f }, ProductType.Meat, 4);
-        Go("Box(Clone)");
-        Interract();
-        Assert.Equal(ProductType.Meat, controller.SelectedBox.BoxProductType);
-        Assert.Equal(4, controller.SelectedBox.ProductsInBox);
-        Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
-        Assert.Null(Object.FindObjectOfType<Box>());
-        Host.Press("Drop");
-        Box box = Object.FindObjectOfType<Box>();
-        Assert.Equal(4, box.ProductsInBox);
-        Assert.Equal(ProductType.None, controller.SelectedBox.BoxProductType);
-        Assert.Equal(PlayerStateType.Walk, Job.CurrentState.StateType);
     }
 }

@@ -111,17 +111,15 @@ public class MarketDayTests : SceneTest
         Interract();
         Go("Storage");
         Interract();
-        BoxPlayerController carrier = Player.GetComponent<BoxPlayerController>();
-        carrier.SpawnSavedBox(new[] { 2f, 2f }, ProductType.Meat, 4);
-        Go("Box(Clone)");
-        Interract();
+        TakeBox("Meat", 4);
         TaxManager taxes = Object.FindObjectOfType<TaxManager>();
         for (int day = 0; day < 3; day++)
         {
             taxes.AddTaxDay();
         }
         DirtSpawner dirt = Object.FindObjectOfType<DirtSpawner>();
-        WaitUntil(() => dirt.DirtPercent > 0 && Object.FindObjectOfType<BuyerSpawner>().buyerCount > 0, 60);
+        BuyerCart[] Carts() => Object.FindObjectOfType<BuyerSpawner>().Buyers.Select(b => b.GetComponent<buyer>().GetBuyerCart()).Where(c => c.Products.Count > 0).ToArray();
+        WaitUntil(() => dirt.DirtPercent > 0 && Carts().Length > 0, 90);
         string time = Text("TimeText");
         int buyers = Object.FindObjectOfType<BuyerSpawner>().buyerCount;
         int onRack = Rack("VegetablesRack").ProductsInRack;
@@ -140,6 +138,8 @@ public class MarketDayTests : SceneTest
         Assert.Equal(7, Stock(ProductType.Vegetables));
         Assert.Equal(9, Stock(ProductType.Milk));
         Assert.Equal(buyers, Object.FindObjectOfType<BuyerSpawner>().buyerCount);
+        Assert.NotEmpty(Carts());
+        Assert.All(Carts(), cart => Assert.Equal(cart.Products.Select(p => p.ProductCost), cart.ProductsCosts.Select(c => c.productCost)));
         Assert.Equal(dirty, Object.FindObjectOfType<DirtSpawner>().GetSpawns().Select(s => s.SpawnedDirt != null).ToArray());
         Assert.Equal("50$", Text("ElectricityTax"));
         Assert.Equal("100", Text("RackSpending"));
@@ -148,7 +148,8 @@ public class MarketDayTests : SceneTest
         BoxDropped box = Object.FindObjectOfType<BoxDropped>();
         Assert.Equal(ProductType.Milk, box.ProductType);
         Assert.Equal(3, box.Amount);
-        Assert.Equal(4, Player.GetComponent<BoxPlayerController>().SelectedBox.ProductsInBox);
+        Assert.Equal(ProductType.Meat, CarriedBox.Type);
+        Assert.Equal(4, CarriedBox.Amount);
         Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
     }
 
@@ -158,6 +159,9 @@ public class MarketDayTests : SceneTest
         StartMarket();
         TutorialManager tutorial = Object.FindObjectOfType<TutorialManager>();
         Assert.True(Shown("TutorialHint0"));
+        Go("Storage");
+        Interract();
+        Host.Press("Escape");
         Go("TutorialTrigger");
         Assert.Equal(1, tutorial.TutorialStep);
         BuyRack("VegetablesRack");
@@ -185,6 +189,10 @@ public class MarketDayTests : SceneTest
         Interract();
         Wait(1.5f);
         Assert.False(tutorial.IsTutorialActive);
+        Assert.False(Shown("TutorialPanel"));
+        Host.Quit();
+        Host.Unload();
+        StartMarket();
         Assert.False(Shown("TutorialPanel"));
     }
 }

@@ -82,5 +82,10 @@ public class ScreenTests : SceneTest
         Host.Press("Escape");
         Assert.False(Shown("StoragePanel"));
         Assert.Equal(PlayerStateType.Walk, Job.CurrentState.StateType);
+
+        TakeBox("Milk", 2);
+        Host.Press("Escape");
+        Host.Press("Escape");
+        Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
     }
 }

@@ -49,6 +49,10 @@ public class ShoppingTests : SceneTest
         Assert.True(Shown("CashierPanel"));
         Assert.Equal(customer.GetBuyerCart().Products.Count, Find("ProductsArea").transform.childCount);
         float dirt = Object.FindObjectOfType<DirtSpawner>().DirtPercent;
+        Assert.True(Host.Click(Find("Product(Clone)")));
+        Click("Code");
+        Click("Code");
+        Assert.Equal(1, conveer.BuildNetworkSnapshot().checkedProducts);
         ScanAll();
 
         float sale = Mathf.Ceil(total - total / 2 * dirt - total / 4 * customer.MentalLevel);
