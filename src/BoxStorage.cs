@@ -77,6 +77,11 @@ public class BoxStorage : EventInterractObject, IDataLoad
             if (Inventory.instance.SelectedItem is ItemBox)
             {
                 ItemBox box = Inventory.instance.SelectedItem as ItemBox;
+                if (CoopLanRuntime.IsClient && CoopLanRuntime.IsActive)
+                {
+                    var cmd = new BoxCommandPacket { action = "putStorage", productType = box.Type, amount = box.Amount };
+                    CoopLanRuntime.SendClientMessage?.Invoke("BXC|" + JsonUtility.ToJson(cmd));
+                }
                 AddProductsInStorage(box);
                 Inventory.instance.DeleteItem(0);
                 playerJob.SetNormalState();

@@ -104,6 +104,12 @@ public class CoopLanBoxSync : MonoBehaviour
             return;
         }
 
+        if (command.action == "putStorage")
+        {
+            boxStorage.AddProductsInStorage(new[] { new ProductAmount(command.amount, command.productType) });
+            return;
+        }
+
         if (command.action == "supplyRack")
         {
             SupplyRack(command.rackIndex, command.productType, command.amount);

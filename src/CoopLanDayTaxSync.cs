@@ -9,6 +9,7 @@ public class CoopLanDayTaxSync : MonoBehaviour
     [SerializeField] private TaxManager taxManager;
     [SerializeField] private GameTime gameTime;
     [SerializeField] private BuyerSpawner buyerSpawner;
+    [SerializeField] private DirtSpawner dirtSpawner;
     [SerializeField] private float sendIntervalSeconds = 0.5f;
 
     private bool isHost;
@@ -98,6 +99,10 @@ public class CoopLanDayTaxSync : MonoBehaviour
                 taxManager.ExecuteAddTaxDay();
             if (gameTime != null)
                 gameTime.ExecuteStartNewDay();
+            if (buyerSpawner != null)
+                buyerSpawner.StartSpawning();
+            if (dirtSpawner != null)
+                dirtSpawner.StartSpawning();
             forceSendSnapshot = true;
         }
     }
@@ -120,5 +125,7 @@ public class CoopLanDayTaxSync : MonoBehaviour
             gameTime = FindObjectOfType<GameTime>();
         if (buyerSpawner == null)
             buyerSpawner = FindObjectOfType<BuyerSpawner>();
+        if (dirtSpawner == null)
+            dirtSpawner = FindObjectOfType<DirtSpawner>();
     }
 }

@@ -472,16 +472,16 @@ public class CoopLanManager : MonoBehaviour
                     writer = acceptedWriter
                 };
 
-                lock (hostClientsLock)
-                {
-                    hostClients.Add(connection);
-                }
-
                 acceptedWriter.WriteLine("PA|" + JsonUtility.ToJson(new PlayerAssignPacket
                 {
                     playerId = assignedPlayerId,
                     maxPlayers = maxPlayers
                 }));
+
+                lock (hostClientsLock)
+                {
+                    hostClients.Add(connection);
+                }
 
                 isConnected = true;
                 UpdateHostConnectionStatus();

@@ -77,7 +77,8 @@ public class CoopLanWorldStateSync : MonoBehaviour
             market.ApplyNetworkScore(packet.marketScore);
         }
 
-        if (marketStats != null && packet.statistics != null)
+        // The day's figures on the end-of-day panel stay until the next day starts.
+        if (marketStats != null && packet.statistics != null && (packet.time == null || !packet.time.isDayEnded))
         {
             MoneyStatistics s = packet.statistics;
             marketStats.ApplyNetworkStatistics(s.Renevue, s.RackSpending, s.RackUpgradeSpending, s.SupplySpending, s.TotalRenevue);

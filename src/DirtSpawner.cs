@@ -25,7 +25,15 @@ public class DirtSpawner : MonoBehaviour, IDataLoad
         StartSpawning();
 
     }
-    public void StartSpawning() => StartCoroutine(Spawn());
+    public void StartSpawning()
+    {
+        if (CoopLanRuntime.IsClient)
+        {
+            return;
+        }
+
+        StartCoroutine(Spawn());
+    }
     public void StopSpawning() => StopAllCoroutines();
     IEnumerator Spawn()
     {

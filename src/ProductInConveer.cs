@@ -62,6 +62,7 @@ public class ProductInConveer : MonoBehaviour
     public void ResetNetworkScanState()
     {
         isScanned = false;
+        SetImageAlpha(1f);
     }
 
     public bool IsInteracting()

@@ -130,6 +130,7 @@ public class CoopTests : SceneTest
 
         peer.Send("RC|" + JsonUtility.ToJson(new RackCommandPacket { action = "buy", rackIndex = 0 }));
         peer.Send("BXC|" + JsonUtility.ToJson(new BoxCommandPacket { action = "takeStorage", productType = ProductType.Vegetables, amount = 3 }));
+        peer.Send("BXC|" + JsonUtility.ToJson(new BoxCommandPacket { action = "putStorage", productType = ProductType.Meat, amount = 2 }));
         peer.Send("DTC|" + JsonUtility.ToJson(new DayTaxCommandPacket { action = "payTax", taxType = 0 }));
         peer.Send("DC|" + JsonUtility.ToJson(new DirtCommandPacket { spawnIndex = 0 }));
         peer.Send("CC|" + JsonUtility.ToJson(new ConveyorCommandPacket { action = "check", playerId = 1 }));
@@ -144,6 +145,7 @@ public class CoopTests : SceneTest
         Assert.Single(Object.FindObjectOfType<OrderManager>().GetOrder());
         Assert.Equal(9, Stock(ProductType.Vegetables));
         Assert.Equal(22, Stock(ProductType.Milk));
+        Assert.Equal(8, Stock(ProductType.Meat));
         Assert.Equal("0$", Text("ElectricityTax"));
         Assert.Empty(Object.FindObjectsOfType<Dirt>());
         Assert.Equal(1, conveer.BuildNetworkSnapshot().checkedProducts);
@@ -217,10 +219,26 @@ public class CoopTests : SceneTest
         Assert.Equal("DTC|{\"action\":\"payTax\",\"taxType\":0}", host.Next("DTC|"));
         Assert.Equal("OC|{\"action\":\"order\",\"productType\":1}", host.Next("OC|"));
         Assert.Equal("OC|{\"action\":\"unload\",\"productType\":0}", host.Next("OC|"));
-        Assert.Equal(7, Stock(ProductType.Milk));
         Assert.False(Get<RackUpgrade>("MilkRack").RackBuyed);
         Assert.Equal(555f, Money.Money);
         Assert.Equal("50$", Text("ElectricityTax"));
+        Assert.Equal(7, Stock(ProductType.Milk));
+
+        TakeBox("Milk", 2);
+        Go("Storage");
+        Interract();
+        Wait(0.1f);
+        Assert.StartsWith("BXC|{\"action\":\"takeStorage\"", host.Next("BXC|"));
+        Assert.Equal("BXC|{\"action\":\"putStorage\",\"networkId\":0,\"productType\":2,\"amount\":2,\"x\":0.0,\"y\":0.0,\"rackIndex\":0}", host.Next("BXC|"));
+
+        host.Send("BS|{\"buyers\":[]}");
+        host.Send("WS|{\"statistics\":{},\"time\":{\"day\":3,\"time\":1200,\"isDayEnded\":true},\"storageProducts\":[]}");
+        Deliver(() => Shown("EndDayPanel"));
+        Assert.Equal("40", Text("Revenue"));
+        Click("StartNewDay");
+        Wait(60);
+        Assert.Equal("DTC|{\"action\":\"startNewDay\",\"taxType\":0}", host.Next("DTC|"));
+        Assert.Single(Object.FindObjectsOfType<Dirt>());
     }
 
     [Fact]
@@ -255,7 +273,54 @@ public class CoopTests : SceneTest
         Wait(0.1f);
         Assert.False(Shown("Code"));
         Wait(0.5f);
+        ProductInConveer reused = area.GetChild(0).GetComponent<ProductInConveer>();
+        host.Send(codeHidden.Replace("Vegetables", "Milk"));
+        Deliver(() => reused.GetProductName() == "Milk A");
+        Assert.Equal(1f, reused.GetImageAlpha());
         host.Send(codeShown);
         Deliver(() => Shown("Code"));
+    }
+
+    [Fact]
+    public void AClientsNewDayBringsTheHostsBuyersAndDirtAgain()
+    {
+        int port = FreePort();
+        CoopLanConnectionSettings.SetHost(port);
+        StartMarket();
+        GameTime time = Object.FindObjectOfType<GameTime>();
+        BuyerSpawner spawner = Object.FindObjectOfType<BuyerSpawner>();
+        WaitUntil(() => time.isDayEnded && !spawner.IsBuyersInMarket(), 400);
+        using Peer peer = Peer.Join(port);
+        for (int spawn = 0; spawn < 4; spawn++)
+        {
+            peer.Send("DC|" + JsonUtility.ToJson(new DirtCommandPacket { spawnIndex = spawn }));
+        }
+        peer.Send("DTC|" + JsonUtility.ToJson(new DayTaxCommandPacket { action = "startNewDay" }));
+        Deliver(() => !time.isDayEnded);
+        Assert.Empty(Object.FindObjectsOfType<Dirt>());
+        WaitUntil(() => spawner.IsBuyersInMarket() && Object.FindObjectsOfType<Dirt>().Length > 0, 60);
+    }
+
+    // Joins while the host broadcasts: the player id comes first each time.
+    [Fact]
+    public void EachJoiningPeerGetsItsPlayerIdBeforeAnyBroadcast()
+    {
+        int port = FreePort();
+        CoopLanConnectionSettings.SetHost(port);
+        StartMarket();
+        Task joins = Task.Run(() =>
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                using Peer peer = Peer.Join(port);
+                string first = peer.Next("");
+                Assert.True(first.StartsWith("PA|") || first == "MLAN_ROOM_FULL", first);
+            }
+        });
+        while (!joins.IsCompleted)
+        {
+            Wait(0.02f);
+        }
+        joins.Wait();
     }
 }
