@@ -56,7 +56,7 @@ public static class MarketScene
         player.GetComponent<SpriteRenderer>().sprite = Sprite("player");
         GameObject camera = Obj("Main Camera", null, 0, -4);
         camera.transform.position = new Vector3(0, -4, -10);
-        camera.AddComponent<CameraTransform>().Set("PlayerTransform", player.transform).Set("FocusTransform", player.transform);
+        CameraTransform cameraTransform = camera.AddComponent<CameraTransform>().Set("PlayerTransform", player.transform).Set("FocusTransform", player.transform);
 
         // The UI.
         Transform canvas = Obj("Canvas", null).transform;
@@ -150,7 +150,14 @@ public static class MarketScene
 
         GameObject console = Obj("ErrorConsole", canvas);
         GameObject consolePanel = Obj("ErrorConsolePanel", console.transform);
-        console.AddComponent<RuntimeErrorConsoleUI>().Set("root", consolePanel).Set("outputText", Text("ErrorConsoleText", consolePanel.transform));
+        RuntimeErrorConsoleUI consoleUI = console.AddComponent<RuntimeErrorConsoleUI>().Set("root", consolePanel).Set("outputText", Text("ErrorConsoleText", consolePanel.transform));
+        OnClick(Button("ErrorConsoleClear", consolePanel.transform), consoleUI.Clear);
+
+        // The player's walk and energy UI.
+        GameObject walkUI = Obj("WalkUI", canvas);
+        GameObject energyUI = Obj("EnergyUI", canvas);
+        Slider energySlider = Obj("EnergySlider", energyUI.transform).AddComponent<Slider>();
+        energyUI.SetActive(false);
 
         GameObject tutorialPanel = Obj("TutorialPanel", canvas);
         tutorialPanel.SetActive(false);
@@ -240,7 +247,9 @@ public static class MarketScene
 
         // The player's scripts, now that what they point at exists.
         PlayerAnimation playerAnimation = player.AddComponent<PlayerAnimation>();
-        PlayerJobStates jobStates = player.AddComponent<PlayerJobStates>().Set("playerAnimation", playerAnimation).Set("UI", player.AddComponent<PlayerUI>())
+        PlayerUI playerUI = player.AddComponent<PlayerUI>().Set("walkUI", walkUI).Set("energySlider", energySlider).Set("EnergyUI", energyUI)
+            .Set("energySpendParticle", Obj("EnergySpendParticle", player.transform).AddComponent<ParticleSystem>());
+        PlayerJobStates jobStates = player.AddComponent<PlayerJobStates>().Set("playerAnimation", playerAnimation).Set("UI", playerUI)
             .Set("CurrentState", normal).Set("WaitState", wait).Set("NormalState", normal).Set("WashingState", washing);
         player.AddComponent<PlayerInterract>().Set("rackInfo", rackInfo).Set("playerJobStates", jobStates);
         player.AddComponent<Inventory>().database = database;
@@ -287,7 +296,8 @@ public static class MarketScene
             Text("TutorialHint" + i, hint.transform, "tutorialStep" + i + "Key");
             steps[i] = new TutorialStepSettings { TutorialObject = hint, onStepEnded = On(), onLoadEvent = On(i > 2 && i < 6 ? new UnityAction[] { tutorial.SetBuyerSettigns } : new UnityAction[0]) };
         }
-        steps[2].onStepEnded = On(spawner.SpawnTutorialBuyer, tutorial.SetBuyerSettigns);
+        steps[2].onStepEnded = On(spawner.SpawnTutorialBuyer, tutorial.SetBuyerSettigns, () => cameraTransform.SetFocusObject("TutorialBuyer"),
+            () => cameraTransform.SetFocusObjectTimer(3));
         steps[5].onStepEnded = On(() => dirtSpawner.SpawnDirt(0), tutorial.SetEventToDirt);
         steps[6].onLoadEvent = On(tutorial.SetEventToDirt);
         tutorial.Set("tutorialObjects", steps).Set("isTutorialActive", true)

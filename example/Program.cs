@@ -110,6 +110,7 @@ public static class Program
                     {
                         Console.WriteLine(sprite.name + " " + sprite.transform.position + " " + sprite.sprite.name);
                     }
+                    Console.WriteLine("Main Camera " + Find("Main Camera")?.transform.position);
                     continue;
                 case "quit":
                     Quit();

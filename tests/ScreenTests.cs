@@ -44,27 +44,29 @@ public class ScreenTests : SceneTest
         Assert.Contains("Error: e59\n", console);
         Assert.DoesNotContain("Error: e9\n", console);
 
-        Get<RuntimeErrorConsoleUI>("ErrorConsole").Clear();
+        Click("ErrorConsoleClear");
         Assert.Equal("", Text("ErrorConsoleText"));
         Host.Press("BackQuote");
         Assert.False(Shown("ErrorConsolePanel"));
     }
 
     [Fact]
-    public void CameraFollowsItsFocusAndATimedFocusReturnsToThePlayer()
+    public void CameraFollowsThePlayerAndShowsTheTutorialBuyerForItsTime()
     {
         StartMarket();
-        CameraTransform camera = Get<CameraTransform>("Main Camera");
+        Transform camera = Find("Main Camera").transform;
         Player.transform.position = new Vector3(3, 1, 0);
         Wait(0.1f);
-        Assert.Equal(new Vector3(3, 1, -10), camera.transform.position);
+        Assert.Equal(new Vector3(3, 1, -10), camera.position);
 
-        camera.SetFocusObject(Find("Storage").transform);
-        camera.SetFocusObjectTimer(2);
-        Wait(0.5f);
-        Assert.Equal(new Vector3(-8, -4, -10), camera.transform.position);
-        Wait(2);
-        Assert.Equal(new Vector3(3, 1, -10), camera.transform.position);
+        Go("TutorialTrigger");
+        BuyRack("VegetablesRack");
+        TakeBox("Vegetables", 5);
+        Supply("VegetablesRack");
+        Transform buyer = GameObject.FindGameObjectWithTag("TutorialBuyer").transform;
+        Assert.True(Vector2.Distance(buyer.position, camera.position) < 0.5f);
+        Wait(3);
+        Assert.Equal(new Vector3(-4, 2, -10), camera.position);
     }
 
     [Fact]
