@@ -310,7 +310,7 @@ public class CoopTests : SceneTest
         StartMarket();
         Task joins = Task.Run(() =>
         {
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < 200; i++)
             {
                 using Peer peer = Peer.Join(port);
                 string first = peer.Next("");
@@ -321,6 +321,6 @@ public class CoopTests : SceneTest
         {
             Wait(0.02f);
         }
-        joins.Wait();
+        Assert.Null(joins.Exception);
     }
 }
