@@ -244,7 +244,6 @@ public static class MarketScene
         OnClick(payElectricity, () => taxManager.PayTax((int)TaxType.electricity));
         OnClick(payRent, () => taxManager.PayTax((int)TaxType.rent));
 
-
         // The player's scripts, now that what they point at exists.
         PlayerAnimation playerAnimation = player.AddComponent<PlayerAnimation>();
         PlayerUI playerUI = player.AddComponent<PlayerUI>().Set("walkUI", walkUI).Set("energySlider", energySlider).Set("EnergyUI", energyUI)
@@ -266,6 +265,7 @@ public static class MarketScene
             .Set("UI", storageUI).Set("boxPlayer", boxPlayer).Set("playerJob", jobStates).Set("CarryState", carry);
         storageUI.Set("productsInfo", catalogue).Set("boxStorage", storage).Set("playerJob", jobStates);
         OnClick(takeButton, takeBlock.CloseBlockPanel, storageBlock.CloseBlockPanel, storage.GiveBoxToPlayer);
+        slider.onValueChanged.AddListener(value => storageUI.onProductSliderChange());
 
         // Orders: a button a product type; the truck brings them after the delivery time and is unloaded into the storage.
         GameObject truckObject = Obj("Truck", null, -10, -7, typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -280,7 +280,6 @@ public static class MarketScene
         {
             OnClick(Button("Order" + type, canvas), () => orderManager.MakeOrder((int)type));
         }
-        slider.onValueChanged.AddListener(value => storageUI.onProductSliderChange());
 
         GameObject mopStorage = Obj("MopStorage", null, -8, 2, typeof(BoxCollider2D));
         GameObject mopView = Obj("MopInStorage", mopStorage.transform, 0, 0, typeof(SpriteRenderer));
