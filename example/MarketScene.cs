@@ -488,6 +488,7 @@ public static class MarketScene
     private static void Click(GameObject target, UnityAction call)
     {
         EventTrigger.Entry entry = new EventTrigger.Entry();
+        entry.eventID = EventTriggerType.PointerClick;
         entry.callback.AddVoidPersistentListener(call);
         target.AddComponent<EventTrigger>().triggers.Add(entry);
     }

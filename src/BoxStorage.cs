@@ -39,7 +39,7 @@ public class BoxStorage : EventInterractObject, IDataLoad
                 var cmd = new BoxCommandPacket { action = "takeStorage", productType = selectedType, amount = takeAmount };
                 CoopLanRuntime.SendClientMessage?.Invoke("BXC|" + JsonUtility.ToJson(cmd));
             }
-            ItemBox newBox = new ItemBox(Singleton<ProductsInformation>.Instance.Products[(int)products[selectedProductID].productType].itemSO, UI.GetSliderValue(), 5, products[selectedProductID].productType);
+            ItemBox newBox = new ItemBox(Singleton<ProductsInformation>.Instance.Products[(int)products[selectedProductID].productType].itemSO, UI.GetSliderValue(), PlayerCharacteristics.instance.MaxBoxPortability, products[selectedProductID].productType);
 
             Inventory.instance.AddItem(newBox);
             PlayerJobStates.instance.SetState(CarryState);

@@ -71,7 +71,7 @@ public class buyer : MonoBehaviour
         {
             for (int i = 0; i < NeedProductCount; i++)
             {
-                ProductType type = (ProductType)Random.Range(1, MaxProductType);
+                ProductType type = (ProductType)Random.Range(1, MaxProductType + 1);
                 NeedProductList.AddProductToList(type);
             }
 

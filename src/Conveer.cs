@@ -197,11 +197,14 @@ public class Conveer : MonoBehaviour
         BuyersOnConveer[lastIndex].SetQueueId(BuyersOnConveer.Count - 1);
     }
 
-    private void SetQueueIdForAllBuyers()
+    private void SetQueueIdForAllBuyers(int leftQueueId = -1)
     {
         for (int i = 0; i < BuyersOnConveer.Count; i++)
         {
-            BuyersOnConveer[i].SetQueueId(BuyersOnConveer[i].queueInConveerID - 1);
+            if (BuyersOnConveer[i].queueInConveerID > leftQueueId)
+            {
+                BuyersOnConveer[i].SetQueueId(BuyersOnConveer[i].queueInConveerID - 1);
+            }
         }
     }    
 
@@ -226,7 +229,7 @@ public class Conveer : MonoBehaviour
         BuyersOnConveer[id].GetComponent<BuyerWalk>().GoingToExit();
         BuyersOnConveer[id].GetComponent<buyer>().LeaveFromCashbox();
         BuyersOnConveer.RemoveAt(id);
-        SetQueueIdForAllBuyers();
+        SetQueueIdForAllBuyers(id);
         ChangeBuyersPosition();
     }
 

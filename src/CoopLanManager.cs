@@ -221,7 +221,7 @@ public class CoopLanManager : MonoBehaviour
         string line;
         while (incomingLines.TryDequeue(out line))
         {
-            incomingLineCount = Mathf.Max(0, incomingLineCount - 1);
+            Interlocked.Decrement(ref incomingLineCount);
             if (playerSync != null)
             {
                 playerSync.HandleIncomingLine(line);
@@ -421,6 +421,8 @@ public class CoopLanManager : MonoBehaviour
             {
                 acceptedClient = listener.AcceptTcpClient();
                 acceptedClient.NoDelay = true;
+                // A peer that sends no handshake is dropped in time for a joining client's own 5 s wait.
+                acceptedClient.ReceiveTimeout = 2000;
                 NetworkStream stream = acceptedClient.GetStream();
                 acceptedReader = new StreamReader(stream);
                 acceptedWriter = new StreamWriter(stream) { AutoFlush = true };
@@ -453,6 +455,7 @@ public class CoopLanManager : MonoBehaviour
                     continue;
                 }
 
+                acceptedClient.ReceiveTimeout = 0;
                 int assignedPlayerId = AllocatePlayerId();
                 if (assignedPlayerId < 0)
                 {
@@ -589,6 +592,8 @@ public class CoopLanManager : MonoBehaviour
                 string line = reader.ReadLine();
                 if (line == null)
                 {
+                    isConnected = false;
+                    connectionStatus = isRunning ? "Disconnected: the host closed the connection" : connectionStatus;
                     break;
                 }
                 if (line.Length == 0)
@@ -615,11 +620,11 @@ public class CoopLanManager : MonoBehaviour
         string dropped;
         while (incomingLineCount > MaxIncomingQueue && incomingLines.TryDequeue(out dropped))
         {
-            incomingLineCount = Mathf.Max(0, incomingLineCount - 1);
+            Interlocked.Decrement(ref incomingLineCount);
         }
 
         incomingLines.Enqueue(line);
-        incomingLineCount++;
+        Interlocked.Increment(ref incomingLineCount);
     }
 
     private void SendLine(string line)
@@ -800,6 +805,11 @@ public class CoopLanManager : MonoBehaviour
 
     private void UpdateHostConnectionStatus()
     {
+        if (!isRunning)
+        {
+            return;
+        }
+
         int connectedCount;
         lock (hostClientsLock)
         {
@@ -933,7 +943,7 @@ public class CoopLanManager : MonoBehaviour
         string line;
         while (incomingLines.TryDequeue(out line))
         {
-            incomingLineCount = Mathf.Max(0, incomingLineCount - 1);
+            Interlocked.Decrement(ref incomingLineCount);
         }
 
         while (outgoingLines.TryDequeue(out line))

@@ -11,7 +11,10 @@ public class GameTimeUI : MonoBehaviour
 
     private void OnEnable()
     {
-        localStringDay.Arguments = new object[] { 0 };
+        if (localStringDay.Arguments == null)
+        {
+            localStringDay.Arguments = new object[] { 0 };
+        }
 
         localStringDay.StringChanged += UpdateText;
     }

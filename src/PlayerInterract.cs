@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PlayerInterract : MonoBehaviour
@@ -6,6 +7,7 @@ public class PlayerInterract : MonoBehaviour
     [SerializeField] private PlayerJobStates playerJobStates;
 
     private InterractObject target;
+    private readonly List<InterractObject> touched = new List<InterractObject>();
 
     public RackInfoActiveSwicher RackInfo => rackInfo;
     public PlayerJobStates PlayerJobStates => playerJobStates;
@@ -36,6 +38,13 @@ public class PlayerInterract : MonoBehaviour
         InterractObject entered = other.GetComponent<InterractObject>();
         if (entered != null)
         {
+            if (target != null && target != entered)
+            {
+                InterractObject.CurrentPlayerInterractContext = this;
+                target.LeaveTrigger();
+                target.LeaveInterract();
+            }
+            touched.Add(entered);
             target = entered;
         }
     }
@@ -43,12 +52,14 @@ public class PlayerInterract : MonoBehaviour
     private void OnTriggerExit2D(Collider2D other)
     {
         InterractObject left = other.GetComponent<InterractObject>();
+        touched.Remove(left);
         if (left != null && left == target)
         {
             InterractObject.CurrentPlayerInterractContext = this;
             target.LeaveTrigger();
             target.LeaveInterract();
-            target = null;
+            // The player is still inside the objects entered before this one: the last of them is the target again.
+            target = touched.Count > 0 ? touched[touched.Count - 1] : null;
         }
     }
 }

@@ -43,7 +43,7 @@ public class Product : ScriptableObject
 
         Product newInfo = products.Products[(int)data.productType].Products[randomProduct];
 
-        productName = newInfo.name;
+        productName = newInfo.productName;
         ProductTexture = newInfo.ProductTexture;
         type = newInfo.type;
         productCost = newInfo.productCost;

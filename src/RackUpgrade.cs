@@ -97,7 +97,6 @@ public class RackUpgrade : MonoBehaviour
             rackLevel = 1;
             rackBuyed = true;
             GetComponentInChildren<ParticleSystem>().Play();
-            onRackBuy.Invoke();
             ChangeToBuyed();
         }
     }

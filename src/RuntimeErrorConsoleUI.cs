@@ -26,12 +26,16 @@ public class RuntimeErrorConsoleUI : MonoBehaviour
 
     private void Awake()
     {
-        if (root == null)
+        // Without a root the text's own object is shown and hidden: this object has to stay active for Update.
+        if (root == null && outputText != null && outputText.gameObject != gameObject)
         {
-            root = gameObject;
+            root = outputText.gameObject;
         }
 
-        root.SetActive(showOnStart);
+        if (root != null)
+        {
+            root.SetActive(showOnStart);
+        }
     }
 
     private void OnEnable()

@@ -114,7 +114,6 @@ public class TaxContainer : MonoBehaviour, IDataLoad
     public void Load(GameData gameData)
     {
         InitTaxes();
-        taxes = gameData.marketData.taxesData.taxes;
         for (int i = 0; i < gameData.marketData.taxesData.taxes.Length; i++)
         {
             taxes[i] = gameData.marketData.taxesData.taxes[i];

@@ -76,6 +76,7 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
+        PointerEnter = 0,
         PointerClick = 4
     }
 
@@ -90,7 +91,7 @@ namespace UnityEngine.EventSystems
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID = EventTriggerType.PointerEnter;
             public TriggerEvent callback = new TriggerEvent();
         }
 

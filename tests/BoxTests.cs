@@ -41,7 +41,9 @@ public class BoxTests : SceneTest
     public void ABoxCarriedToStorageGoesBackIntoItsStock()
     {
         StartMarket();
+        Player.GetComponent<PlayerCharacteristics>().Set("MaxBoxPortability", 8);
         TakeBox("Milk", 3);
+        Assert.Equal(8, CarriedBox.MaxAmount);
         Go("Storage");
         Interract();
         Assert.Equal(12, Stock(ProductType.Milk));

@@ -20,6 +20,13 @@ public class MarketDayTests : SceneTest
         Assert.Null(Object.FindObjectOfType<Save>().GetGameData());
         Assert.Contains(Errors, e => e.StartsWith("Not Found a save file"));
         Assert.False(Shown("LoadingScreen"));
+
+        Host.Unload();
+        File.WriteAllText(Path.Combine(SaveDir, "SaveData.dat"), "not a save");
+        StartMarket();
+        Assert.Contains(Errors, e => e.StartsWith("Could not read the save file"));
+        Assert.Equal(":1000.0$", Text("MoneyText"));
+        Assert.False(Shown("LoadingScreen"));
     }
 
     [Fact]
@@ -151,6 +158,15 @@ public class MarketDayTests : SceneTest
         Assert.Equal(ProductType.Meat, CarriedBox.Type);
         Assert.Equal(4, CarriedBox.Amount);
         Assert.Equal(PlayerStateType.Carry, Job.CurrentState.StateType);
+
+        // A save made when there were fewer tax types.
+        Host.Unload();
+        GameData older = SaveSystem.LoadData();
+        older.marketData.taxesData.taxes = older.marketData.taxesData.taxes.Take(1).ToArray();
+        SaveSystem.SaveData(older);
+        StartMarket();
+        Assert.Equal("50$", Text("ElectricityTax"));
+        Assert.Equal(0f, TaxContainer.instance.GetTaxValue(TaxType.rent));
     }
 
     [Fact]

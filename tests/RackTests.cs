@@ -1,4 +1,6 @@
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -11,8 +13,11 @@ public class RackTests : SceneTest
         Assert.False(Shown("MeatRack"));
         Assert.Null(Get<SpriteRenderer>("Plant").sprite);
 
-        BuyRack("VegetablesRack");
         RackUpgrade rack = Get<RackUpgrade>("VegetablesRack");
+        int buyEvents = 0;
+        ((UnityEvent)typeof(RackUpgrade).GetField("onRackBuy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rack)).AddListener(() => buyEvents++);
+        BuyRack("VegetablesRack");
+        Assert.Equal(1, buyEvents);
         Assert.True(rack.RackBuyed);
         Assert.Equal(1, rack.RackLevel);
         Assert.Equal(900f, Money.Money);
@@ -29,6 +34,12 @@ public class RackTests : SceneTest
         BuyRack("VegetablesRack");
         Interract();
         Assert.Equal("rackLVLKey 1 2", Text("UpgradeRackLevel"));
+        // Stepping onto the supply point, inside the rack's trigger too, leaves the rack; stepping off it, the rack is the target again.
+        GameObject supply = Find("VegetablesRackSupply");
+        Host.Touch(Player, supply);
+        Assert.False(Shown("UpgradeRackLevel"));
+        Host.Untouch(Player, supply);
+        Interract();
         Assert.Equal("costKey 150", Text("UpgradeCost"));
         Click("UpgradeRackButton");
         Assert.Equal(2, Get<RackUpgrade>("VegetablesRack").RackLevel);

@@ -19,11 +19,19 @@ public class ScreenTests : SceneTest
     [Fact]
     public void ErrorConsoleShowsErrorsWithStackAndWarningsUpToItsLimit()
     {
-        StartMarket();
+        MarketScene.Build();
+        // A console with no root: its text is what the key shows and hides.
+        GameObject bareConsole = new GameObject("BareConsole");
+        TMPro.TextMeshProUGUI bareText = new GameObject("BareConsoleText").AddComponent<TMPro.TextMeshProUGUI>();
+        bareText.transform.SetParent(bareConsole.transform);
+        bareConsole.AddComponent<RuntimeErrorConsoleUI>().Set("outputText", bareText);
+        Host.StartScene();
         Assert.False(Shown("ErrorConsolePanel"));
+        Assert.False(Shown("BareConsoleText"));
         Host.Press("BackQuote");
         Assert.True(Shown("ErrorConsolePanel"));
         Assert.Contains("Error: Not Found a save file", Text("ErrorConsoleText"));
+        Assert.Contains("Error: Not Found a save file", Text("BareConsoleText"));
 
         Debug.LogError("shelf fell");
         Debug.LogWarning("floor wet");

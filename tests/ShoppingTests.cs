@@ -62,10 +62,8 @@ public class ShoppingTests : SceneTest
         Assert.Equal(999, customer.queueInConveerID);
     }
 
-    [Fact]
-    public void QueuedBuyersKeepTheirOrderAndAnImpatientFirstOneLeavesWithoutPaying()
+    private void StockVegetablesAndMilk()
     {
-        StartMarket();
         BuyRack("VegetablesRack");
         BuyRack("MilkRack");
         foreach (string rack in new[] { "VegetablesRack", "MilkRack" })
@@ -76,6 +74,13 @@ public class ShoppingTests : SceneTest
             TakeBox(product, 1);
             Supply(rack);
         }
+    }
+
+    [Fact]
+    public void QueuedBuyersKeepTheirOrderAndAnImpatientFirstOneLeavesWithoutPaying()
+    {
+        StartMarket();
+        StockVegetablesAndMilk();
         float money = Money.Money;
         WaitUntil(() => Queued.Length >= 2, 240);
         buyer first = Queued[0];
@@ -88,5 +93,19 @@ public class ShoppingTests : SceneTest
         WaitUntil(() => first.GetComponent<BuyerWalk>().goToExit, 100);
         Assert.Equal(money, Money.Money);
         Assert.Equal(0, second.queueInConveerID);
+    }
+
+    [Fact]
+    public void ABuyerLeavingFromBehindKeepsTheOnesAheadInPlace()
+    {
+        StartMarket();
+        StockVegetablesAndMilk();
+        WaitUntil(() => Queued.Length >= 2, 240);
+        buyer first = Queued[0];
+        buyer second = Queued[1];
+        Object.FindObjectOfType<Conveer>().DeleteBuyerFromList(second.queueInConveerID);
+        Assert.Equal(0, first.queueInConveerID);
+        Assert.Equal(999, second.queueInConveerID);
+        Assert.True(second.GetComponent<BuyerWalk>().goToExit);
     }
 }
