@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class MarketProductManager : MonoBehaviour
@@ -16,7 +17,7 @@ public class MarketProductManager : MonoBehaviour
 
     private void Start()
     {
-        var maxValue = System.Linq.Enumerable.Max(System.Linq.Enumerable.Cast<ProductType>(System.Enum.GetValues(typeof(ProductType))));
+        var maxValue = System.Enum.GetValues(typeof(ProductType)).Cast<ProductType>().Max();
         productsOnRacks = new List<RackProducts>();
         for (int i = 0; i < (int)maxValue; i++)
         {
