@@ -99,7 +99,7 @@ public class RackProductsInfo : MonoBehaviour
         //Если продуктов меньше чем count, то отдаём все остальные продукты, сколько сетелл
         else if (productsInRack < count)
         {
-            int i = productsInRack;
+            int takenProducts = productsInRack;
             productsInRack = 0;
 
             ChangeRackSprite();
@@ -108,7 +108,7 @@ public class RackProductsInfo : MonoBehaviour
 
             rackUI.UpdateInfo(rack);
 
-            return i;
+            return takenProducts;
         }
 
         return 0;
@@ -123,7 +123,7 @@ public class RackProductsInfo : MonoBehaviour
     {
         EnsureInitialized();
 
-        int i = productsInRack;
+        int productsBefore = productsInRack;
 
         productsInRack += count;
 
@@ -132,7 +132,7 @@ public class RackProductsInfo : MonoBehaviour
             productsInRack = maxProductsInRack;
         }
 
-        int z = i - productsInRack + count;
+        int productsLeft = productsBefore - productsInRack + count;
 
         ChangeRackSprite();
 
@@ -140,7 +140,7 @@ public class RackProductsInfo : MonoBehaviour
 
         rackUI.UpdateInfo(rack);
 
-        return z;
+        return productsLeft;
     }
 
     /// <summary>
