@@ -32,7 +32,7 @@ public class BlockPanel : MonoBehaviour, IBlockPanel
             panelsScreenBlocks = PanelsScreenBlocks.instance;
         }
 
-        IBlockPanel panelO = gameObject.GetComponent<BlockPanel>();
-        panelsScreenBlocks.AddPanel(panelO);
+        IBlockPanel blockPanel = gameObject.GetComponent<BlockPanel>();
+        panelsScreenBlocks.AddPanel(blockPanel);
     }
 }

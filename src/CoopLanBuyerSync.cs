@@ -192,11 +192,11 @@ public class CoopLanBuyerSync : MonoBehaviour
                 }
             }
 
-            buyer view_buyer = view.GetComponent<buyer>();
-            if (view_buyer != null)
+            buyer viewBuyer = view.GetComponent<buyer>();
+            if (viewBuyer != null)
             {
-                view_buyer.SetQueueId(b.queueInConveerId);
-                view_buyer.ApplyNetworkMentalState(b.mentalLevel, b.queueInConveerId != 999);
+                viewBuyer.SetQueueId(b.queueInConveerId);
+                viewBuyer.ApplyNetworkMentalState(b.mentalLevel, b.queueInConveerId != 999);
             }
         }
 

@@ -28,10 +28,10 @@ public static class SaveSystem
             {
                 try
                 {
-                    GameData json = binaryFormatter.Deserialize(stream) as GameData;
+                    GameData gameData = binaryFormatter.Deserialize(stream) as GameData;
                     stream.Close();
 
-                    return json;
+                    return gameData;
                 }
                 catch (SerializationException exception)
                 {

@@ -82,9 +82,9 @@ public class TaxManager : MonoBehaviour, IDataLoad
 
         CheckTaxDay();
 
-        foreach (var destroy in TaxObjects)
+        foreach (var taxObject in TaxObjects)
         {
-            destroy.AddTax();
+            taxObject.AddTax();
         }
 
         taxUI.UpdateTexts(taxContainer.GetTaxes());
