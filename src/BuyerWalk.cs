@@ -29,8 +29,7 @@ public class BuyerWalk : MonoBehaviour
     SpriteRenderer spriteRenderer;
     void Start()
     {
-        float tempspeed = Random.Range(0.01f, -0.01f);
-        speed += tempspeed;
+        speed += Random.Range(0.01f, -0.01f);
 
         animator = GetComponent<Animator>();
         spriteRenderer = GetComponent<SpriteRenderer>();

@@ -104,7 +104,7 @@ public class DirtSpawner : MonoBehaviour, IDataLoad
             return;
         }
 
-        DirtPercent = (float)dirtCount / (float)dirtSpawns.Length; // считаем процент грязи
+        DirtPercent = (float)dirtCount / dirtSpawns.Length; // считаем процент грязи
     }
 
     public void DeleteDirt()
