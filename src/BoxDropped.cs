@@ -17,8 +17,8 @@ public class BoxDropped : StateObject
 
     public void FillNetworkBox(ProductType type, int amount)
     {
-        ItemBoxSO itemInfo = Singleton<ProductsInformation>.Instance.Products[(int)type].itemSO;
-        this.itemInfo = new ItemBox(itemInfo, amount, PlayerCharacteristics.instance.MaxBoxPortability, type);
+        ItemBoxSO itemSO = Singleton<ProductsInformation>.Instance.Products[(int)type].itemSO;
+        itemInfo = new ItemBox(itemSO, amount, PlayerCharacteristics.instance.MaxBoxPortability, type);
         GetComponent<SpriteRenderer>().sprite = Singleton<ProductsInformation>.Instance.Products[(int)type].BoxProductTypeSprite;
     }
 

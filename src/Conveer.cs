@@ -267,14 +267,14 @@ public class Conveer : MonoBehaviour
 
     private int GetFirstBuyer()
     {
-        int index = 100;
+        int lowestQueueId = 100;
         int indexInListBuyersOnConveer = 0;
 
         for (int i = 0; i < BuyersOnConveer.Count; i++)
         {
-            if (BuyersOnConveer[i].queueInConveerID < index)
+            if (BuyersOnConveer[i].queueInConveerID < lowestQueueId)
             {
-                index = BuyersOnConveer[i].queueInConveerID;
+                lowestQueueId = BuyersOnConveer[i].queueInConveerID;
                 indexInListBuyersOnConveer = i;
             }
         }
